@@ -1,0 +1,18 @@
+using System;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+
+namespace Zenlatec.Hurricane.MtaInstaller.MtaLicensingService
+{
+    [GeneratedCode("System.Web.Services", "4.0.30319.34209")]
+    [DebuggerStepThrough]
+    [DesignerCategory("code")]
+    public partial class ProcessLicenseCompletedEventArgs : AsyncCompletedEventArgs
+    {
+        internal ProcessLicenseCompletedEventArgs(Exception exception, bool cancelled, object userState) :
+                base(exception, cancelled, userState)
+        {
+        }
+    }
+}
