@@ -24,8 +24,8 @@ namespace Zenlatec.Hurricane.Tests
             Assert.Equal("Twelve", Accounts.GetAccountName("12"));
             Assert.Equal(string.Empty, Accounts.GetAccountBasePath("13"));
             Assert.Equal(string.Empty, Accounts.GetAccountName(""));
-            Assert.Equal(_basePath, Accounts.NormalizeAccountPath("~\\logs", "12"));
-            Assert.Equal(string.Empty, Accounts.NormalizeAccountPath("logs", "12"));
+            Assert.Equal(Path.Combine(_basePath, "logs"), Accounts.NormalizeAccountPath("~\\logs", "12"));
+            Assert.Equal("logs", Accounts.NormalizeAccountPath("logs", "12"));
             Assert.Equal("/var/mail", Accounts.NormalizeAccountPath("/var/mail", "missing"));
         }
 

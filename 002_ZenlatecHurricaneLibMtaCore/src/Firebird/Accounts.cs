@@ -56,8 +56,9 @@ namespace Zenlatec.Hurricane.Lib.Mta.Core.Firebird
 			if (sPath.StartsWith("~\\"))
 			{
 				basePath = GetAccountBasePath(accountId);
+				sPath = sPath.Substring(2);
 			}
-			return basePath;
+			return Path.Combine(basePath, sPath);
         }
     }
 }
