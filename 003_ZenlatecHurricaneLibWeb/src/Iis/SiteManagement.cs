@@ -66,8 +66,8 @@ namespace Zenlatec.Hurricane.Lib.Web.Iis
         /// </summary>
         private static bool IsSiteInstalled(string name)
         {
-            var manager = new ServerManager();
-            return manager.Sites.Any(site => site.Name.Equals(name));
+            using (var manager = new ServerManager())
+                return manager.Sites.Any(site => site.Name.Equals(name));
         }
 
         /// <summary>
@@ -77,8 +77,8 @@ namespace Zenlatec.Hurricane.Lib.Web.Iis
         {
             if (IsSiteInstalled(name))
             {
-                var manager = new ServerManager();
-                return manager.Sites[name].State.Equals(ObjectState.Started);
+                using (var manager = new ServerManager())
+                    return manager.Sites[name].State.Equals(ObjectState.Started);
             }
             return false;
         }
@@ -141,8 +141,8 @@ namespace Zenlatec.Hurricane.Lib.Web.Iis
         private static bool IsPoolInstalled(string name)
         {
             var appPoolName = ZenlatecApplicationPoolBaseName + name;
-            var manager = new ServerManager();
-            return manager.ApplicationPools.Any(pool => pool.Name.Equals(appPoolName.ToString(CultureInfo.InvariantCulture)));
+            using (var manager = new ServerManager())
+                return manager.ApplicationPools.Any(pool => pool.Name.Equals(appPoolName.ToString(CultureInfo.InvariantCulture)));
         }
 
         private static bool IsPoolRunning(string name)
@@ -151,8 +151,8 @@ namespace Zenlatec.Hurricane.Lib.Web.Iis
 
             if (IsPoolInstalled(name))
             {
-                var manager = new ServerManager();
-                return manager.ApplicationPools[appPoolName].State.Equals(ObjectState.Started);
+                using (var manager = new ServerManager())
+                    return manager.ApplicationPools[appPoolName].State.Equals(ObjectState.Started);
             }
             return false;
         }
@@ -343,7 +343,7 @@ namespace Zenlatec.Hurricane.Lib.Web.Iis
             }
 
             // Waits at most 50 ms, and the result is not checked.
-            SpinWait.SpinUntil(() => new ServerManager().Sites.Any(s => s.Name.Equals(name)), 50);
+            SpinWait.SpinUntil(() => { using (var check = new ServerManager()) return check.Sites.Any(s => s.Name.Equals(name)); }, 50);
             Logger.Info("Successfully installed site {0}.", name);
         }
 
@@ -370,7 +370,7 @@ namespace Zenlatec.Hurricane.Lib.Web.Iis
                 {
                     manager.Sites.Remove(site);
                     manager.CommitChanges();
-                    SpinWait.SpinUntil(() => new ServerManager().Sites.All(s => !s.Name.Equals(name)), 50);
+                    SpinWait.SpinUntil(() => { using (var check = new ServerManager()) return check.Sites.All(s => !s.Name.Equals(name)); }, 50);
                     Logger.Info("Successfully uninstalled site {0}.", name);
                 }
                 else
@@ -393,14 +393,16 @@ namespace Zenlatec.Hurricane.Lib.Web.Iis
                         }
                     }
 
-                    // only do the following if the application pool is unused AND exists
+                    // only do the following if the application pool is unused AND exists; a committed
+                    // manager is read-only, so the pool is removed through a new one
                     if (appPoolUsageCount.Equals(0))
+                    using (var poolManager = new ServerManager())
                     {
-                        var pool = manager.ApplicationPools[appPoolName];
+                        var pool = poolManager.ApplicationPools[appPoolName];
                         if (pool != null)
                         {
-                            manager.ApplicationPools.Remove(pool);
-                            manager.CommitChanges();
+                            poolManager.ApplicationPools.Remove(pool);
+                            poolManager.CommitChanges();
                             Logger.Info("Successfully uninstalled Application Pool {0}.", appPoolName);
                         }
                     }

@@ -13,6 +13,7 @@ namespace Microsoft.Web.Administration
     public class ServerManager : IDisposable
     {
         private readonly XDocument _document;
+        private bool _committed;
 
         /// <summary>
         /// Reads the configuration as last committed.
@@ -35,11 +36,17 @@ namespace Microsoft.Web.Administration
         public ApplicationPoolCollection ApplicationPools { get; private set; }
 
         /// <summary>
-        /// Writes every change made through this manager.
+        /// Writes every change made through this manager, once: as in IIS, the configuration is
+        /// read-only after that, and a new manager is needed to change it again.
         /// </summary>
         public void CommitChanges()
         {
+            if (_committed)
+            {
+                throw new InvalidOperationException("The configuration was committed already and is read-only; use a new ServerManager.");
+            }
             Save(_document);
+            _committed = true;
         }
 
         /// <summary>
