@@ -546,10 +546,10 @@ namespace Zenlatec.Hurricane.Lib.Web.Iis
                     if (setup.Arguments.Length > 0)
                     {
                         Logger.Info("Configuring IIS via command line.");
-                        var iisProc = Process.Start(setup);
                         // Process.Start can return null when no new process was started, in which
                         // case there is nothing to wait for. WaitForExit has no timeout and blocks
                         // until pkgmgr finishes.
+                        using (var iisProc = Process.Start(setup))
                         if (iisProc != null) iisProc.WaitForExit();
                     }
                 }
@@ -638,7 +638,7 @@ namespace Zenlatec.Hurricane.Lib.Web.Iis
             };
             Logger.Info("Configuring IIS via command line.");
             // Waits with no timeout for pkgmgr to finish before the registry is read again.
-            Process.Start(setup).WaitForExit();
+            using (var uninstallProc = Process.Start(setup)) uninstallProc.WaitForExit();
             // Removal is judged only by the registry check. Any condition that makes that check
             // false counts as a successful uninstall.
             var success = !IsIisInstalled(ver);
@@ -679,7 +679,7 @@ namespace Zenlatec.Hurricane.Lib.Web.Iis
                     {
                         reg.FileName = regPath;
                         // Success is set once the tool exits. Its exit code is not read.
-                        Process.Start(reg).WaitForExit();
+                        using (var regProc = Process.Start(reg)) regProc.WaitForExit();
                         Logger.Info("Successfully registered ASP with the OS.");
                         success = true;
                     }
