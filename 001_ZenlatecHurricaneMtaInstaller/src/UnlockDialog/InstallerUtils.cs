@@ -237,8 +237,8 @@ namespace Zenlatec.Hurricane.MtaInstaller.UnlockDialog
                         // If no process is found, the message box is shown instead.
                         if (processes.Count > 0)
                         {
-                            var dialog = new LockedFileDialog(filesToCheck);
-                            dlgResult = dialog.ShowDialog();
+                            using (var dialog = new LockedFileDialog(filesToCheck))
+                                dlgResult = dialog.ShowDialog();
                             useMessageBox = false;
                         }
                     }
